@@ -1,17 +1,36 @@
+using Carina.CaContentParser;
 using CcxEdit.Properties;
+using log4net;
+using System;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace CcxEdit
 {
   /// <summary>
-  /// メイン画面
+  /// メイン画面（CCXファイルをドロップして医療情報を編集する）
   /// </summary>
   internal class MainForm : Form
   {
     /// <summary>
+    /// ロガーオブジェクト
+    /// </summary>
+    private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+    /// <summary>
     /// 設定ファイル
     /// </summary>
     private readonly Setting _setting;
+
+    /// <summary>
+    /// 医療情報パネル
+    /// </summary>
+    private readonly MedicalInfoPanel _panel;
+
+    /// <summary>
+    /// 開いているCCXファイル（なければnull）
+    /// </summary>
+    private CcpParser _parser;
 
     /// <summary>
     /// コンストラクタ
@@ -23,6 +42,79 @@ namespace CcxEdit
 
       Text = Resources.CaptionPleaseDrop;
       ClientSize = new System.Drawing.Size(520, 640);
+      AllowDrop = true;
+
+      _panel = new MedicalInfoPanel(_setting.ColumnList) { Dock = DockStyle.Fill };
+      Controls.Add(_panel);
+    }
+
+    /// <summary>
+    /// ファイルのドラッグ
+    /// </summary>
+    protected override void OnDragEnter(DragEventArgs e)
+    {
+      base.OnDragEnter(e);
+      e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+    }
+
+    /// <summary>
+    /// ファイルのドロップ
+    /// </summary>
+    protected override void OnDragDrop(DragEventArgs e)
+    {
+      base.OnDragDrop(e);
+      var files = e.Data.GetData(DataFormats.FileDrop) as string[];
+      if (files == null || files.Length == 0 || !CanDiscard())
+      {
+        return;
+      }
+      if (!OpenFile(files[0]))
+      {
+        MessageBox.Show(this, Resources.FileParseFailed, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+      }
+    }
+
+    /// <summary>
+    /// 画面を閉じる（変更があれば破棄を確認する）
+    /// </summary>
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+      base.OnFormClosing(e);
+      e.Cancel = !CanDiscard();
+    }
+
+    /// <summary>
+    /// 変更を破棄してよいか（変更がなければ確認しない）
+    /// </summary>
+    /// <returns>true:破棄してよい, false:破棄しない</returns>
+    private bool CanDiscard()
+    {
+      return !_panel.IsDirty()
+        || MessageBox.Show(this, Resources.CanDiscardParser, Resources.CaptionConfirm, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+    }
+
+    /// <summary>
+    /// CCXファイルを開いてパネルに表示する
+    /// </summary>
+    /// <param name="path">入力：ファイルのパス</param>
+    /// <returns>true:成功, false:失敗（開いているファイルはそのまま）</returns>
+    internal bool OpenFile(string path)
+    {
+      CcpParser parser;
+      try
+      {
+        parser = new CcpParser(path);
+      }
+      catch (Exception ex)
+      {
+        _logger.ErrorFormat("parse exception : {0}", ex.ToString());
+        return false;
+      }
+
+      _parser = parser;
+      _panel.LoadConfigFromParser(_parser.MedicalInfo);
+      Text = path;
+      return true;
     }
   }
 }
