@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Carina.CaContentParser;
+using CcxEdit.Properties;
 using Xunit;
 
 namespace CcxEdit.Tests {
@@ -64,6 +65,24 @@ namespace CcxEdit.Tests {
                 Assert.False(form.OpenFile(text));
                 Assert.Equal(ccx, form.Text);
                 Assert.Equal("佐藤", form.Controls.Find("OperatingSurgeon2", true)[0].Text);
+            }
+        }
+
+        [Fact]
+        public void UpdateWritesTheEditedValuesAfterABackup() {
+            string ccx = WriteCcx();
+            string original = File.ReadAllText(ccx);
+            using (var form = new MainForm(EditSetting())) {
+                form.OpenFile(ccx);
+                form.Controls.Find("OperatingSurgeon2", true)[0].Text = "鈴木";
+                Assert.Equal(Resources.UpdateFileSucceeded, form.UpdateFile());
+                Assert.Equal(original, File.ReadAllText(ccx + ".bak"));
+                Assert.Equal(original.Replace("佐藤", "鈴木"), File.ReadAllText(ccx));
+
+                File.Delete(ccx);
+                form.Controls.Find("OperatingSurgeon2", true)[0].Text = "高橋";
+                Assert.Equal(Resources.BackupCopyFailed, form.UpdateFile());
+                Assert.False(File.Exists(ccx));
             }
         }
     }

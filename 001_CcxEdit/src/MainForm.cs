@@ -2,6 +2,7 @@ using Carina.CaContentParser;
 using CcxEdit.Properties;
 using log4net;
 using System;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -46,6 +47,51 @@ namespace CcxEdit
 
       _panel = new MedicalInfoPanel(_setting.ColumnList) { Dock = DockStyle.Fill };
       Controls.Add(_panel);
+      var updateButton = new Button { Text = Resources.ButtonUpdate, Dock = DockStyle.Bottom };
+      updateButton.Click += UpdateButton_Click;
+      Controls.Add(updateButton);
+    }
+
+    /// <summary>
+    /// 更新ボタン（確認してからファイルに書き込む）
+    /// </summary>
+    private void UpdateButton_Click(object sender, EventArgs e)
+    {
+      if (_parser == null
+        || MessageBox.Show(this, Resources.CanUpdateParser, Resources.CaptionConfirm, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+      {
+        return;
+      }
+      MessageBox.Show(this, UpdateFile(), Text);
+    }
+
+    /// <summary>
+    /// 編集した値をファイルに書き込む（先に .bak へバックアップする）
+    /// </summary>
+    /// <returns>表示するメッセージ</returns>
+    internal string UpdateFile()
+    {
+      _panel.SaveConfigToParser();
+      try
+      {
+        File.Copy(_parser.FilePath, _parser.FilePath + ".bak", true);
+      }
+      catch (Exception ex)
+      {
+        _logger.ErrorFormat("backup copy exception : {0}", ex.ToString());
+        return Resources.BackupCopyFailed;
+      }
+      try
+      {
+        _parser.Save();
+      }
+      catch (Exception ex)
+      {
+        _logger.ErrorFormat("update file exception : {0}", ex.ToString());
+        return Resources.UpdateFileFailed;
+      }
+      _panel.Clean();
+      return Resources.UpdateFileSucceeded;
     }
 
     /// <summary>

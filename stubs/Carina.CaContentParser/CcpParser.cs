@@ -3,6 +3,8 @@
 // the number being the item's field. Only the members that CcxEdit calls are here.
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Carina.CaContentParser {
@@ -30,10 +32,13 @@ namespace Carina.CaContentParser {
         }
 
         /// <summary>
-        /// Writes the whole file back to its path.
+        /// Writes the whole file back to its path, in UTF-8, with an XML declaration only if it had one.
         /// </summary>
         public void Save() {
-            _document.Save(FilePath, SaveOptions.DisableFormatting);
+            var settings = new XmlWriterSettings { OmitXmlDeclaration = _document.Declaration == null, Encoding = new UTF8Encoding(false) };
+            using (var writer = XmlWriter.Create(FilePath, settings)) {
+                _document.Save(writer);
+            }
         }
     }
 

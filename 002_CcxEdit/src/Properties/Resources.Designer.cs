@@ -59,6 +59,12 @@ namespace CcxEdit.Properties {
             }
         }
         
+        internal static string ButtonUpdate {
+            get {
+                return ResourceManager.GetString("ButtonUpdate", resourceCulture);
+            }
+        }
+        
         internal static string CanDiscardParser {
             get {
                 return ResourceManager.GetString("CanDiscardParser", resourceCulture);
