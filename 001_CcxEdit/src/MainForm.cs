@@ -19,11 +19,6 @@ namespace CcxEdit
     private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
     /// <summary>
-    /// 設定ファイル
-    /// </summary>
-    private readonly Setting _setting;
-
-    /// <summary>
     /// 医療情報パネル
     /// </summary>
     private readonly MedicalInfoPanel _panel;
@@ -39,13 +34,11 @@ namespace CcxEdit
     /// <param name="setting">入力：設定ファイル</param>
     public MainForm(Setting setting)
     {
-      _setting = setting;
-
       Text = Resources.CaptionPleaseDrop;
       ClientSize = new System.Drawing.Size(520, 640);
       AllowDrop = true;
 
-      _panel = new MedicalInfoPanel(_setting.ColumnList) { Dock = DockStyle.Fill };
+      _panel = new MedicalInfoPanel(setting.ColumnList) { Dock = DockStyle.Fill };
       Controls.Add(_panel);
       var updateButton = new Button { Text = Resources.ButtonUpdate, Dock = DockStyle.Bottom };
       updateButton.Click += UpdateButton_Click;
@@ -57,8 +50,7 @@ namespace CcxEdit
     /// </summary>
     private void UpdateButton_Click(object sender, EventArgs e)
     {
-      if (_parser == null
-        || MessageBox.Show(this, Resources.CanUpdateParser, Resources.CaptionConfirm, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+      if (_parser == null || !Confirm(Resources.CanUpdateParser))
       {
         return;
       }
@@ -135,8 +127,17 @@ namespace CcxEdit
     /// <returns>true:破棄してよい, false:破棄しない</returns>
     private bool CanDiscard()
     {
-      return !_panel.IsDirty()
-        || MessageBox.Show(this, Resources.CanDiscardParser, Resources.CaptionConfirm, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+      return !_panel.IsDirty() || Confirm(Resources.CanDiscardParser);
+    }
+
+    /// <summary>
+    /// はい／いいえで確認する
+    /// </summary>
+    /// <param name="message">入力：確認するメッセージ</param>
+    /// <returns>true:はい, false:いいえ</returns>
+    private bool Confirm(string message)
+    {
+      return MessageBox.Show(this, message, Resources.CaptionConfirm, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
     }
 
     /// <summary>
