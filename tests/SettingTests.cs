@@ -5,6 +5,9 @@ using System.Xml.Serialization;
 using CcxEdit.Properties;
 using Xunit;
 
+// Mono's Windows Forms is not safe to drive from two threads at once: a run hung when test classes ran in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CcxEdit.Tests {
     public class SettingTests {
         [Fact]
