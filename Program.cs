@@ -109,8 +109,8 @@ namespace CcxEdit
     [STAThread]
     static void Main(string[] args)
     {
-      System.Windows.Forms.Application.EnableVisualStyles();
-      System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+      Application.EnableVisualStyles();
+      Application.SetCompatibleTextRenderingDefault(false);
 
       // ログを設定する
       LogConfiguration();
@@ -121,7 +121,7 @@ namespace CcxEdit
 
       if (IsSkipPassword)
       {
-        System.Windows.Forms.Application.Run(new MainForm(setting));
+        Application.Run(new MainForm(setting));
       }
       else
       {
@@ -131,7 +131,7 @@ namespace CcxEdit
           if (loginForm.ShowDialog() == DialogResult.OK)
           {
             // メイン処理を開始
-            System.Windows.Forms.Application.Run(new MainForm(setting));
+            Application.Run(new MainForm(setting));
           }
         }
       }
@@ -146,7 +146,7 @@ namespace CcxEdit
     private static void LogConfiguration()
     {
       // 設定ファイルの情報を取得
-      XmlConfigurator.Configure(LogManager.GetRepository(), new System.IO.FileInfo(LogConfigFilePath));
+      XmlConfigurator.Configure(LogManager.GetRepository(), new FileInfo(LogConfigFilePath));
 
       // 出力ファイル名を追加
       foreach (var i in _logger.Logger.Repository.GetAppenders())
